@@ -448,6 +448,11 @@ public class AIHandler : MonoBehaviour
 
   void UpdateCarController ()
   {
+    CarControl controller = CarControlScript != null ? CarControlScript : bikeScript;
+    controller.WantedAngle = WantedAngle;
+    controller.WantedSpeed = WantedSpeed;
+    controller.WantedBrake = WantedBrake;
+    controller.WantedHandbrake = WantedHandbrake;
   }
 
   /// <summary>

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// An AI bike is driven the same way as a car.
+public class BikeControl : CarControl
+{
+}

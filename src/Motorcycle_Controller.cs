@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Motorcycle_Controller : MonoBehaviour
+{
+  public static Motorcycle_Controller playerCar;
+
+  void Awake ()
+  {
+    playerCar = this;
+  }
+}
