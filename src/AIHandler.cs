@@ -379,7 +379,7 @@ public class AIHandler : MonoBehaviour
       } else if (obastacleLeft || obstacleRight) {
         if (obastacleLeft && !obstacleRight) {
           if (headOnAngleGood) {
-            WantedAngle = -headOnAngleValue;
+            WantedAngle = headOnAngleValue;
             WantedBrake = noPushMax;
           } else {
             WantedBrake = noPushMax;
