@@ -61,7 +61,6 @@ public class ExampleScene
 
 		GameObject icon = new GameObject("MarkerIcon");
 		icon.AddComponent<UISprite>();
-		icon.SetActive(false);
 		GameObject minimap = new GameObject("Minimap");
 		scene.Minimap = minimap.AddComponent<MinimapManager>();
 		scene.Minimap.IconTemplate = icon;

@@ -118,6 +118,7 @@ public class MinimapManager : MonoBehaviour
 	public void ToggleScriptActive(bool IsActive)
 	{
 		UpdatingEnabled = IsActive;
+		enabled = IsActive;
 	}
 
 	public void SetPlayerTransform(Transform InTransform)
@@ -260,9 +261,9 @@ public class MinimapManager : MonoBehaviour
 				float mapSize = Mathf.Pow(MinimapSize * ZoomLevel, 2.0f);
 				bool isOutOfRange = distance >= mapSize ? true : false;
 
-				// Markers inside range are hidden unless AlwaysVisible; AlwaysVisible ones out of
-				// range are clamped to the edge and drawn with their off-screen sprite.
-				if(isOutOfRange || curMarker.AlwaysVisible)
+				// Markers inside range are shown; AlwaysVisible ones out of range are clamped to the
+				// edge and drawn with their off-screen sprite, and the rest out of range are hidden.
+				if(!isOutOfRange || curMarker.AlwaysVisible)
 				{
 					bool didSetOffScreen = curMarker.AlwaysVisible && isOutOfRange ? true : false;
 					if(curMarker.AlwaysVisible)
@@ -345,10 +346,9 @@ public class MinimapManager : MonoBehaviour
 	public void ZoomIn()
 	{
 		float zoomFactor = 0.5f;
-		// Starting from 0.24, one step in gives -0.26, a negative zoom that flips the map size and
-		// marker offsets.
+		// Zoom moves in steps of 0.5 and never goes below its starting 0.24.
 		if(ZoomLevel > 0.24f)
-			ZoomLevel -= zoomFactor;
+			ZoomLevel = Mathf.Max(ZoomLevel - zoomFactor, 0.24f);
 	}
 
 }
