@@ -109,7 +109,7 @@ public class AIHandlerTests
 	{
 		scene.Car.aggressiveDriving = true;
 		scene.Car.AfterDestination = new Vector3(40f, 0f, 40f);
-		DrivingTests.Run(2f / 60f);
+		DrivingTests.Frames(2);
 		Assert.Equal(2, scene.Car.currentWaypoint);
 
 		scene.Car.StoredPath.corners = new Vector3[] { scene.Car.transform.position, new Vector3(-30f, 0f, 30f) };
@@ -132,7 +132,7 @@ public class AIHandlerTests
 		StringWriter log = new StringWriter();
 		TextWriter console = Console.Out;
 		Console.SetOut(log);
-		DrivingTests.Run(2f / 60f);
+		DrivingTests.Frames(2);
 		scene.Car.transform.position = new Vector3(0f, 3f, 0f);
 		Engine.Tick(ExampleScene.FrameTime);
 		Console.SetOut(console);

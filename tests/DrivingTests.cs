@@ -8,7 +8,12 @@ public class DrivingTests
 {
 	internal static void Run(float seconds)
 	{
-		for(int frame = 0; frame < seconds * 60f; frame ++)
+		Frames((int)System.Math.Round(seconds / ExampleScene.FrameTime));
+	}
+
+	internal static void Frames(int count)
+	{
+		for(int frame = 0; frame < count; frame ++)
 			Engine.Tick(ExampleScene.FrameTime);
 	}
 

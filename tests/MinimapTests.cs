@@ -24,12 +24,6 @@ public class MinimapTests
 		Assert.True((expected - actual).magnitude < 0.001f, expected + " != " + actual);
 	}
 
-	static void Frames(int count)
-	{
-		for(int i = 0; i < count; i ++)
-			Engine.Tick(ExampleScene.FrameTime);
-	}
-
 	[Fact]
 	public void MarkersAddIconsWithIDsShowHideAndClear()
 	{
@@ -61,7 +55,7 @@ public class MinimapTests
 		int disabled = minimap.CreateMarker(MinimapManager.MarkerType.Waypoint, new Vector3(1f, 0f, 1f));
 		minimap.SetMarkerState(MinimapManager.MarkerType.Waypoint, MinimapManager.MarkerStates.Disabled, disabled);
 		minimap.SetMarkerSprite(MinimapManager.MarkerType.Waypoint, near, MinimapManager.MarkerSprites.Waypoint);
-		Frames(1);
+		DrivingTests.Frames(1);
 
 		Transform nearIcon = icons.GetChild(0);
 		Assert.True(nearIcon.gameObject.activeSelf);
@@ -79,14 +73,14 @@ public class MinimapTests
 		// Facing east, the marker north-east of the view lies ahead and to the left.
 		scene.GameplayCamera.transform.eulerAngles = new Vector3(0f, 90f, 0f);
 		minimap.SetMarkerRotateAway(MinimapManager.MarkerType.Waypoint, near, true);
-		Frames(2);
+		DrivingTests.Frames(2);
 		AssertNear(new Vector3(-50f, 25f, 25f), nearIcon.localPosition);
 		Assert.Equal(0f, nearIcon.localEulerAngles.x);
 		Assert.NotEqual(0f, nearIcon.localEulerAngles.z);
 
 		StateManager.shouldThingsTick = false;
 		minimap.SetMarkerLocation(MinimapManager.MarkerType.Waypoint, near, new Vector3(100f, 0f, 0f));
-		Frames(1);
+		DrivingTests.Frames(1);
 		Assert.True(nearIcon.gameObject.activeSelf);
 	}
 
@@ -110,11 +104,11 @@ public class MinimapTests
 	{
 		minimap.CreateMarker(MinimapManager.MarkerType.Waypoint, new Vector3(6f, 0f, 12f));
 		minimap.ToggleScriptActive(false);
-		Frames(1);
+		DrivingTests.Frames(1);
 		Assert.Equal(Vector3.zero, icons.GetChild(0).localPosition);
 
 		minimap.ToggleScriptActive(true);
-		Frames(1);
+		DrivingTests.Frames(1);
 		AssertNear(new Vector3(25f, 50f, 50f), icons.GetChild(0).localPosition);
 	}
 
@@ -126,7 +120,7 @@ public class MinimapTests
 		scene.GameplayCamera.transform.eulerAngles = new Vector3(0f, 30f, 0f);
 		minimap.ZoomOut();
 		bool wasEnabled = scene.MapCamera.SelfCamera.enabled;
-		Frames(1);
+		DrivingTests.Frames(1);
 		AssertNear(new Vector3(10f, 200f, 20f), mapCamera.position);
 		Assert.Equal(30f, mapCamera.eulerAngles.y, 3);
 		Assert.Equal(74f, scene.MapCamera.SelfCamera.orthographicSize, 3);
@@ -134,14 +128,14 @@ public class MinimapTests
 
 		StateManager.shouldThingsTick = false;
 		scene.GameplayCamera.transform.position = Vector3.zero;
-		Frames(1);
+		DrivingTests.Frames(1);
 		AssertNear(new Vector3(10f, 200f, 20f), mapCamera.position);
 
 		StateManager.shouldThingsTick = true;
 		GameManager.levelWasSelected = false;
 		MinimapManager.Instance = null;
 		new GameObject("UnselectedMinimap").AddComponent<MinimapManager>();
-		Frames(1);
+		DrivingTests.Frames(1);
 		Assert.Null(MinimapManager.Instance);
 		AssertNear(new Vector3(10f, 200f, 20f), mapCamera.position);
 	}
