@@ -2,7 +2,6 @@
 // runs frames of 1/60 s and prints what they compute, about once a second.
 using UnityEngine;
 using System;
-using System.Collections.Generic;
 
 public class ExampleScene
 {
@@ -37,9 +36,11 @@ public class ExampleScene
 
 		GameObject route = new GameObject("Route");
 		for(int i = 0; i < Waypoints.Length; i ++)
-			new GameObject("Waypoint" + i).transform.parent = route.transform;
-		for(int i = 0; i < Waypoints.Length; i ++)
-			route.transform.GetChild(i).position = Waypoints[i];
+		{
+			Transform waypoint = new GameObject("Waypoint" + i).transform;
+			waypoint.parent = route.transform;
+			waypoint.position = Waypoints[i];
+		}
 		new GameObject("TrafficSpawner").AddComponent<SimpleTrafficSpawner>().routes.Add(route.transform);
 
 		GameObject car = new GameObject("AICar");
