@@ -126,7 +126,7 @@ public class AIHandler : MonoBehaviour
   public float WantedHandbrake = 0f;
   public float WantedBrake = 0f;
   public bool obstacleInFront = false;
-  public bool obastacleLeft = false;
+  public bool obstacleLeft = false;
   public bool obstacleRight = false;
   public bool obstacleBehind = false;
   public bool obstacleBehindLeft = false;
@@ -301,12 +301,12 @@ public class AIHandler : MonoBehaviour
     WantedAngle = wa;
 
     if (aggressiveDriving) {
-      Vector3 toNowDist = (StoredDestination - _transform.position).normalized;
+      Vector3 toDestination = (StoredDestination - _transform.position).normalized;
       Vector3 nextPath = (AfterDestination - StoredDestination).normalized;
 
       // 0 when the current and next legs are parallel either way, up to 1 at a right angle; if
       // either vector is zero, normalized is zero and this gives 1.
-      angleBetweenWaypoints = 1f - Mathf.Abs(Vector3.Dot(toNowDist, nextPath));
+      angleBetweenWaypoints = 1f - Mathf.Abs(Vector3.Dot(toDestination, nextPath));
     }
 
     if (doBeacon) {
@@ -345,11 +345,11 @@ public class AIHandler : MonoBehaviour
     float sideCollisionAngle = 0.08f;
     float noPushMax = 0.4f;
     bool backTriggers = obstacleBehind || obstacleBehindLeft || obstacleBehindRight;
-    bool frontTriggers = obastacleLeft || obstacleRight || obstacleInFront;
+    bool frontTriggers = obstacleLeft || obstacleRight || obstacleInFront;
 
     // Squared distance moved per second since last frame; with lastPosition still at zero on the
     // first frame this gives a large value.
-    float pusherthing = (lastPosition - _transform.position).sqrMagnitude / Time.deltaTime;
+    float movementMeasure = (lastPosition - _transform.position).sqrMagnitude / Time.deltaTime;
     float localChange = base.transform.InverseTransformVector(rigidbody.velocity).z;
 
     // IS COLLISION ANGLE ENOUGH TO STOP THE AI FROM FRONT-TO-FRONT CRASH LOOP?
@@ -357,7 +357,7 @@ public class AIHandler : MonoBehaviour
     thinksHeadOn = headOnAngleGood;
     // The brake strength used below becomes the movement measure, except for aggressive drivers,
     // who get zero.
-    noPushMax = pusherthing;
+    noPushMax = movementMeasure;
 
     bool possibleStuck = false;
 
@@ -371,20 +371,20 @@ public class AIHandler : MonoBehaviour
     if (!doReverse) {
       // An obstacle straight ahead with nothing to either side brakes, and turns away only when
       // the heading gap is large enough.
-      if (obstacleInFront && !(obastacleLeft || obstacleRight)) {
+      if (obstacleInFront && !(obstacleLeft || obstacleRight)) {
         WantedBrake = noPushMax;
         if (headOnAngleGood) {
           WantedAngle = headOnAngleValue;
         }
-      } else if (obastacleLeft || obstacleRight) {
-        if (obastacleLeft && !obstacleRight) {
+      } else if (obstacleLeft || obstacleRight) {
+        if (obstacleLeft && !obstacleRight) {
           if (headOnAngleGood) {
             WantedAngle = headOnAngleValue;
             WantedBrake = noPushMax;
           } else {
             WantedBrake = noPushMax;
           }
-        } else if (obstacleRight && !obastacleLeft) {
+        } else if (obstacleRight && !obstacleLeft) {
           if (headOnAngleGood) {
             WantedAngle = -headOnAngleValue;
             WantedBrake = noPushMax;
@@ -408,7 +408,7 @@ public class AIHandler : MonoBehaviour
     // In a sharp turn (over 0.2, about 72 degrees) the brake is replaced by 40% of the movement
     // measure, capped at 0.14.
     if (Mathf.Abs(WantedAngle) > 0.2f) {
-      WantedBrake = Mathf.Clamp(Mathf.Abs(pusherthing * 0.4f), 0f, 0.14f);
+      WantedBrake = Mathf.Clamp(Mathf.Abs(movementMeasure * 0.4f), 0f, 0.14f);
     }
 
     if (!doBrake && WantedBrake > 0f) {
@@ -506,7 +506,7 @@ public class AIHandler : MonoBehaviour
   public void ProcessTriggers ()
   {
     obstacleInFront = false;
-    obastacleLeft = false;
+    obstacleLeft = false;
     obstacleRight = false;
     obstacleBehind = false;
     obstacleBehindLeft = false;
@@ -520,7 +520,7 @@ public class AIHandler : MonoBehaviour
       if (othercar.z > -0.2f) {
         // Front only counts when no side flag is set yet, so the result depends on the order of
         // colls.
-        if (!obastacleLeft && !(obstacleRight)) {
+        if (!obstacleLeft && !(obstacleRight)) {
           obstacleInFront = true;
 
           // Only the first overlapping car's heading difference is kept; zero means not yet set.
@@ -530,7 +530,7 @@ public class AIHandler : MonoBehaviour
         }
 
         if (othercar.x < -0.64) {
-          obastacleLeft = true;
+          obstacleLeft = true;
 
           if (headOnAngleSet == 0f) {
             headOnAngleSet = roughAngleDelta(c);
