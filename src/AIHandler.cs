@@ -178,7 +178,6 @@ public class AIHandler : MonoBehaviour
     }
 
     var grounded = false;
-    var YVelocity = 0f;
     IsReversing = false;
 
     if (CarControlScript != null) {
@@ -197,14 +196,12 @@ public class AIHandler : MonoBehaviour
     // goal; partial or invalid paths never count.
     bool onTarget = !NavAgent.pathPending && NavAgent.pathStatus == UnityEngine.NavMeshPathStatus.PathComplete;
 
-    // All bits set, so cast to int this is -1 and the sample below accepts every area mask.
-    uint positive = 4294967295;
     lastOnMesh = onMesh;
     onMesh = true;
     if (aggressiveDriving) {
       // Only aggressive drivers test the mesh; everyone else is always taken as on it, so the Warp
       // below never fires for them.
-      onMesh = UnityEngine.NavMesh.SamplePosition(_transform.position, out nullHit, 1.0f, (int)positive);
+      onMesh = UnityEngine.NavMesh.SamplePosition(_transform.position, out nullHit, 1.0f, UnityEngine.NavMesh.AllAreas);
     }
 
     // Corner 0 of a NavMesh path is the start point, so corners 1 and 2 are the next two turns
@@ -296,9 +293,7 @@ public class AIHandler : MonoBehaviour
       }
     }
 
-    float wa = relativeAngleToPoint(thisTarg);
-
-    WantedAngle = wa;
+    WantedAngle = relativeAngleToPoint(thisTarg);
 
     if (aggressiveDriving) {
       Vector3 toDestination = (StoredDestination - _transform.position).normalized;
@@ -350,7 +345,6 @@ public class AIHandler : MonoBehaviour
     // Squared distance moved per second since last frame; with lastPosition still at zero on the
     // first frame this gives a large value.
     float movementMeasure = (lastPosition - _transform.position).sqrMagnitude / Time.deltaTime;
-    float localChange = base.transform.InverseTransformVector(rigidbody.velocity).z;
 
     // IS COLLISION ANGLE ENOUGH TO STOP THE AI FROM FRONT-TO-FRONT CRASH LOOP?
     bool headOnAngleGood = Mathf.Abs(headOnAngleSet) > 45f;
@@ -358,8 +352,6 @@ public class AIHandler : MonoBehaviour
     // The brake strength used below becomes the movement measure, except for aggressive drivers,
     // who get zero.
     noPushMax = movementMeasure;
-
-    bool possibleStuck = false;
 
     if (aggressiveDriving) {
       headOnAngleValue *= 2f;
@@ -418,7 +410,7 @@ public class AIHandler : MonoBehaviour
     if (!IsVehicleDestroyed) {
       // While intact, speed always follows the agent's speed, which overrides the reverse value of
       // 0.84 set above; reversing only flips the sign.
-      WantedSpeed = 1f * NavAgent.speed;
+      WantedSpeed = NavAgent.speed;
 
       if (IsReversing) {
         WantedSpeed = WantedSpeed * -1f;
@@ -561,7 +553,7 @@ public class AIHandler : MonoBehaviour
 
   float roughAngleDelta (Collider inCollider)
   {
-    return fixAngle((inCollider.transform.eulerAngles.y - _transform.eulerAngles.y));
+    return fixAngle(inCollider.transform.eulerAngles.y - _transform.eulerAngles.y);
   }
 
   public void OnTriggerEnter (Collider coll)

@@ -259,13 +259,13 @@ public class MinimapManager : MonoBehaviour
 				// Squared like distance, so one side is never rooted: the range radius is
 				// MinimapSize * ZoomLevel, e.g. 120 * 0.24 = 28.8 units.
 				float mapSize = Mathf.Pow(MinimapSize * ZoomLevel, 2.0f);
-				bool isOutOfRange = distance >= mapSize ? true : false;
+				bool isOutOfRange = distance >= mapSize;
 
 				// Markers inside range are shown; AlwaysVisible ones out of range are clamped to the
 				// edge and drawn with their off-screen sprite, and the rest out of range are hidden.
 				if(!isOutOfRange || curMarker.AlwaysVisible)
 				{
-					bool didSetOffScreen = curMarker.AlwaysVisible && isOutOfRange ? true : false;
+					bool didSetOffScreen = curMarker.AlwaysVisible && isOutOfRange;
 					if(curMarker.AlwaysVisible)
 						distance = Mathf.Clamp(distance, 0.0f, mapSize);
 
