@@ -339,8 +339,6 @@ public class AIHandler : MonoBehaviour
     float headOnAngleValue = 0.44f;
     float sideCollisionAngle = 0.08f;
     float noPushMax = 0.4f;
-    bool backTriggers = obstacleBehind || obstacleBehindLeft || obstacleBehindRight;
-    bool frontTriggers = obstacleLeft || obstacleRight || obstacleInFront;
 
     // Squared distance moved per second since last frame; with lastPosition still at zero on the
     // first frame this gives a large value.
